@@ -98,6 +98,7 @@ public class InputManager : MonoBehaviour
         virCamera = Camera.main.GetComponent<CinemachineBrain>().ActiveVirtualCamera.VirtualCameraGameObject.transform.GetComponent<CinemachineVirtualCamera>();
         eventSystem = EventSystem.current;
         graphicRaycaster = transform.Find("Canvas").GetComponent<GraphicRaycaster>();
+        dragSequence = DOTween.Sequence();
 
         //初始化关闭划线按钮监听
         ParkGameManager.Instance.closeLineMaskBtn.onClick.AddListener(() =>

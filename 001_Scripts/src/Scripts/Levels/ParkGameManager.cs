@@ -159,6 +159,9 @@ public class ParkGameManager : MonoBehaviour
         transform.TryGetComponent<LevelModeControl>(out levelModeControl);
 
         levelName.text = ParkGlobalManager.Instance.levelName == "temporarySave" ? " " : ParkGlobalManager.Instance.levelName;
+
+        boardManager.InitBoard();
+        StartCoroutine(boardManager.LoadLevel());
     }
 
     /// <summary>
@@ -172,6 +175,7 @@ public class ParkGameManager : MonoBehaviour
             return;
         }
         Instance.stopBtn.enabled = false;
+        StartCoroutine(boardManager.SaveLevel(true, "temporarySave", () => { stopBtn.enabled = true; }));
         runMode = true;
         EventCenter.Broadcast(EventType.StartRunMode);
         editorStatePanel.gameObject.SetActive(false);
@@ -193,6 +197,22 @@ public class ParkGameManager : MonoBehaviour
 
 
         boardManager.tileParent.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// 停止运行：重新加载场景，地图从temporarySave恢复
+    /// </summary>
+    public void StopRunMode()
+    {
+        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>
+    /// 用标题的名字存档
+    /// </summary>
+    public void SaveLevel()
+    {
+        StartCoroutine(boardManager.SaveLevel(true, levelName.text));
     }
 
     /// <summary>
@@ -220,13 +240,13 @@ public class ParkGameManager : MonoBehaviour
         ItemInfoCanvas.gameObject.SetActive(true);
     }
 
-    public void OpenItemInfoUI(string infoName, string infoContent, string menuName = "", CallBack<Transform> callBack = null)
+    public void OpenItemInfoUI(string infoName, string infoContent, string modelName = "", CallBack<Transform> callBack = null)
     {
         OpenItemInfoUI(infoName, infoContent);
 
         if (ParkGlobalManager.Instance.isCreateMode)
         {
-            switch (menuName)
+            switch (modelName)
             {
                 case "note":
                     callBack?.Invoke(noteMenu);

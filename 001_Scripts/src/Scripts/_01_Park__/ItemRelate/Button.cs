@@ -6,7 +6,7 @@ using UnityEngine;
 public class ButtonX : ItemInput
 {
     public Vector3 positionUp, positionDown;
-    private Action m_addHardWareItemCall;
+    protected Action m_addHardWareItemCall;
     
 
     protected override void Awake()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Sirenix.OdinInspector;
+namespace General;
 
 [System.Serializable]
 public struct Characterss
