@@ -11,7 +11,7 @@ public static class Program
         if (!string.IsNullOrEmpty(data)) Application.persistentDataPath = data;
         Scenes.Register();
         SceneManager.LoadScene("SelectLevel");
-        Engine.Step();
+        Engine.Step(3); // the scene's Start and its Init coroutine have run
         Host.Run(Console.In, Console.Out);
     }
 }
