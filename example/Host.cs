@@ -135,6 +135,8 @@ public static class Host
         if (toggle != null) s.Append(" isOn=").Append(toggle.isOn);
         var button = g.GetComponent<Button>();
         if (button != null) s.Append(button.enabled ? " button=enabled" : " button=disabled");
+        var scroll = g.GetComponent<ScrollRect>();
+        if (scroll != null) s.Append(" scroll=").Append(R(scroll.horizontalNormalizedPosition));
         var cam = g.GetComponent<Camera>();
         if (cam != null) s.Append(" size=").Append(R(cam.orthographicSize));
         var item = g.GetComponent<ItemBase>();

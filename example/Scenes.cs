@@ -423,10 +423,10 @@ public static class Scenes
         for (int ch = 0; ch < 2; ch++)
         {
             var chapter = Ui("Chapter" + (ch + 1), Tr(content), 960 + 1920 * ch, 600, 1600, 500).AddComponent<LevelModeChapter>();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < 2; i++)
             {
-                float x = 960 + 1920 * ch + 350 * (i - 1.5f);
-                var b = Btn("Level" + (i + 1), Tr(chapter), x, 600, null, "Level " + (4 * ch + i + 1), 250, 250);
+                float x = 960 + 1920 * ch + 350 * (i - 0.5f);
+                var b = Btn("Level" + (i + 1), Tr(chapter), x, 600, null, "Level " + (2 * ch + i + 1), 250, 250);
                 Ui("thumb", Tr(b), x, 620, 160, 120).AddComponent<Image>();
                 Ui("lock", Tr(b), x, 600, 60, 60, false).AddComponent<Image>();
                 Ui("done", Tr(b), x + 80, 680, 40, 40, false).AddComponent<Image>();
@@ -464,7 +464,7 @@ public static class Scenes
         // Settings and privacy
         lm.settingBtn = Btn("Setting", c, 1600, 1040, null, "Settings", 160);
         lm.showPanel = Btn("ShowPrivacy", c, 1400, 1040, null, "Privacy", 160);
-        var privacy = Ui("PrivacyPanel", c, 960, 540, 1200, 900, false);
+        var privacy = Ui("PrivacyPanel", c, 960, 540, 1200, 900);
         lm.privacyPanel = Tr(privacy);
         Txt("Content", Tr(privacy), 960, 600, "Privacy policy", 1100, 700);
         lm.scrollbar = Ui("Scrollbar", Tr(privacy), 1540, 600, 20, 700).AddComponent<Scrollbar>();

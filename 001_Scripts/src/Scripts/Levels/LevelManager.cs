@@ -174,7 +174,7 @@ public class LevelManager : MonoBehaviour
         }
         for (int i = 0; i < chaptersTransLerp.Length; i++)
         {
-            if (value.x > chaptersTransLerp[i])
+            if (value.x >= chaptersTransLerp[i])
             {
                 currChapterLerp = i;
             }
