@@ -80,7 +80,7 @@ public static class Scenes
     // ---------- item prefabs ----------
     static readonly Vector3 Edge = V(0.3f, 0.4f, -0.3f);
 
-    // The item body: component, collider, "model", signal text, its template line (inputs) or connector (outputs).
+    // The item body: component, collider, "model", the delayer's signal text, its template line (inputs) or connector (outputs).
     // With a parent it is a hole of a logic operation or delayer: layer 10, collider raised above the body.
     static T Body<T>(ItemType id, Transform parent = null, string name = null, float x = 0) where T : ItemBase
     {
@@ -89,7 +89,7 @@ public static class Scenes
         var it = g.AddComponent<T>();
         it.id = id;
         it.showModel = Tr(Mesh("model", Tr(g), V(0, 0.25f, 0)));
-        it.signalText = Label("signal", Tr(g), V(0, 0.6f, 0.3f), "0");
+        if (it is Delayer) it.signalText = Label("signal", Tr(g), V(0, 0.6f, 0.3f), "0");
         if (id == ItemType.Ball)
         {
             var s = g.AddComponent<SphereCollider>();
