@@ -29,7 +29,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic { public Sprite sprite; }
 
-    public class Selectable : MonoBehaviour { public bool interactable = true; }
+    public class Selectable : MonoBehaviour { }
 
     public class Button : Selectable
     {
@@ -58,11 +58,6 @@ namespace UnityEngine.UI
         {
             get => m_Horizontal;
             set { m_Horizontal = value; onValueChanged.Invoke(new Vector2(m_Horizontal, m_Vertical)); }
-        }
-        public float verticalNormalizedPosition
-        {
-            get => m_Vertical;
-            set { m_Vertical = value; onValueChanged.Invoke(new Vector2(m_Horizontal, m_Vertical)); }
         }
     }
 

@@ -58,7 +58,7 @@ public static class Engine
     }
     public static void SetKey(KeyCode key, bool down)
     {
-        if (down ? Input.keys.Add(key) : Input.keys.Remove(key)) (down ? Input.keysDown : Input.keysUp).Add(key);
+        if (down) Input.keys.Add(key); else Input.keys.Remove(key);
     }
 
     public static void Reset()
@@ -211,5 +211,4 @@ public static class Time
 {
     public static float deltaTime => 1f / 60;
     public static float time => (float)Engine.now;
-    public static int frameCount => Engine.frame;
 }

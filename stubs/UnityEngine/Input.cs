@@ -20,15 +20,12 @@ public static class Input
     internal static bool down, downEdge, upEdge, moved, secBegan, secMoved, secEnded;
     internal static Vector2 pos, secPos;
     internal static Vector2? second;
-    internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+    internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
     public static Vector3 mousePosition => pos;
     public static bool GetMouseButton(int button) => button == 0 && down;
-    public static bool GetMouseButtonDown(int button) => button == 0 && downEdge;
     public static bool GetMouseButtonUp(int button) => button == 0 && upEdge;
     public static bool GetKey(KeyCode key) => keys.Contains(key);
-    public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-    public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
     public static int touchCount => Touches().Count;
     public static Touch GetTouch(int index) => Touches()[index];
 
@@ -40,6 +37,6 @@ public static class Input
         return l;
     }
     static TouchPhase Phase(bool end, bool begin, bool move) => end ? TouchPhase.Ended : begin ? TouchPhase.Began : move ? TouchPhase.Moved : TouchPhase.Stationary;
-    internal static void EndFrame() { downEdge = upEdge = moved = secBegan = secMoved = secEnded = false; keysDown.Clear(); keysUp.Clear(); }
+    internal static void EndFrame() { downEdge = upEdge = moved = secBegan = secMoved = secEnded = false; }
     internal static void Clear() { EndFrame(); down = false; second = null; pos = secPos = Vector2.zero; keys.Clear(); }
 }

@@ -9,21 +9,20 @@ namespace UnityEngine;
 public class Camera : Behaviour
 {
     public bool orthographic;
-    public float orthographicSize = 5, fieldOfView = 60;
+    public float orthographicSize = 5;
     public static Camera main => Engine.comps.OfType<Camera>().FirstOrDefault(k => !k.destroyed && k.en && k.tag == "MainCamera" && k.go.activeInHierarchy);
     public float aspect => (float)Screen.width / Screen.height;
-    float Half(float depth) => orthographic ? orthographicSize : depth * MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2);
     public Ray ScreenPointToRay(Vector3 pos)
     {
         var t = transform;
-        var side = t.right * ((pos.x / Screen.width * 2 - 1) * Half(1) * aspect) + t.up * ((pos.y / Screen.height * 2 - 1) * Half(1));
-        return orthographic ? new Ray(t.position + side, t.forward) : new Ray(t.position, t.forward + side);
+        var side = t.right * ((pos.x / Screen.width * 2 - 1) * orthographicSize * aspect) + t.up * ((pos.y / Screen.height * 2 - 1) * orthographicSize);
+        return new Ray(t.position + side, t.forward);
     }
     public Vector3 WorldToScreenPoint(Vector3 position)
     {
         var t = transform;
         var d = position - t.position;
-        float z = Vector3.Dot(d, t.forward), h = Half(z);
+        float z = Vector3.Dot(d, t.forward), h = orthographicSize;
         return new Vector3((Vector3.Dot(d, t.right) / (h * aspect) + 1) / 2 * Screen.width, (Vector3.Dot(d, t.up) / h + 1) / 2 * Screen.height, z);
     }
 }
@@ -64,8 +63,6 @@ public static class PlayerPrefs
     public static void SetInt(string key, int value) => SetString(key, value.ToString());
     public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) ? v : defaultValue;
     public static void SetString(string key, string value) { D[key] = value; Save(); }
-    public static bool HasKey(string key) => D.ContainsKey(key);
-    public static void DeleteKey(string key) { if (D.Remove(key)) Save(); }
     public static void Save()
     {
         Directory.CreateDirectory(Application.persistentDataPath);
@@ -92,7 +89,6 @@ public class Material : Object
 {
     readonly Dictionary<string, float> floats = new();
     public void SetFloat(string name, float value) => floats[name] = value;
-    public float GetFloat(string name) => floats.GetValueOrDefault(name);
 }
 
 public class Renderer : Component
@@ -111,7 +107,6 @@ public class LineRenderer : Renderer
         if (index >= points.Length) positionCount = index + 1;
         points[index] = position;
     }
-    public Vector3 GetPosition(int index) => points[index];
 }
 
 public class Animator : Behaviour { public void Play(string stateName) => Console.WriteLine("Animator.Play " + stateName); }

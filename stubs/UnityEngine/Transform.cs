@@ -55,6 +55,5 @@ public class Transform : Component, IEnumerable
         return par == null ? v : par.TransformPoint(v);
     }
     public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(lr) * ((par == null ? p : par.InverseTransformPoint(p)) - lp), ls);
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
     static Vector3 Div(Vector3 a, Vector3 b) => new(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 }
