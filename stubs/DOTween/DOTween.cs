@@ -8,8 +8,8 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public delegate void DOSetter<T>(T pNewValue);
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InExpo, OutExpo, InOutExpo }
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum Ease { Linear, OutQuad, OutExpo }
+    public enum LoopType { Restart, Yoyo }
 
     public class Tween
     {
@@ -55,12 +55,8 @@ namespace DG.Tweening
 
         float Eased(float p) => ease switch
         {
-            Ease.InQuad => p * p,
             Ease.OutQuad => 1 - (1 - p) * (1 - p),
-            Ease.InOutQuad => p < 0.5f ? 2 * p * p : 1 - 2 * (1 - p) * (1 - p),
-            Ease.InExpo => p <= 0 ? 0 : (float)Math.Pow(2, 10 * p - 10),
             Ease.OutExpo => p >= 1 ? 1 : 1 - (float)Math.Pow(2, -10 * p),
-            Ease.InOutExpo => p <= 0 ? 0 : p >= 1 ? 1 : p < 0.5f ? (float)Math.Pow(2, 20 * p - 10) / 2 : (2 - (float)Math.Pow(2, -20 * p + 10)) / 2,
             _ => p,
         };
     }
@@ -131,12 +127,10 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        static Vector3 Lerp(Vector3 a, Vector3 b, float p) => a + (b - a) * p;
-
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration)
         {
             var from = t.position;
-            return DOTween.Run(t, duration, p => t.position = Lerp(from, endValue, p));
+            return DOTween.Run(t, duration, p => t.position = Vector3.Lerp(from, endValue, p));
         }
 
         public static Tweener DOMoveY(this Transform t, float endValue, float duration)
@@ -148,7 +142,7 @@ namespace DG.Tweening
         public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration)
         {
             var from = t.localPosition;
-            return DOTween.Run(t, duration, p => t.localPosition = Lerp(from, endValue, p));
+            return DOTween.Run(t, duration, p => t.localPosition = Vector3.Lerp(from, endValue, p));
         }
 
         // Each angle turns the short way round.
