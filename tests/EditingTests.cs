@@ -182,11 +182,15 @@ public class EditingTests : GameTest
     {
         NewPark();
         Place("ButtonX", "1,1");
-        Place("MotorL", "5,1");
+        Place("MotorL", "6,6");
+        Place("Constant", "2,4");
         Wire(Items + "ButtonX(Clone)", Items + "MotorL(Clone)");
         Do("frames 20");
         string line = Items + "ButtonX(Clone)/Line(Clone)";
         var mask = Find("UICanvas/CloseLineMask");
+        Tap("Constant");
+        Assert.True(Find("UICanvas/ItemInfoCanvas").activeSelf && !mask.activeSelf && !Find(line + "/Canvas").activeSelf);
+        Do(CloseMenu);
         Do("down " + line + "/collider", "up");
         Assert.True(Find(line + "/Canvas").activeSelf && mask.activeSelf);
         Do("click UICanvas/CloseLineMask");
@@ -283,6 +287,10 @@ public class EditingTests : GameTest
         Near(new Vector3(2, 0, 0), vcam.transform.localPosition);
         Do("down Board/Tiles/5,5", "move 360 540", "up", "frames 10");
         Near(new Vector3(3, 0, 0), vcam.transform.localPosition);
+        Do("down 960 540", "move 960 0", "up", "down 960 540", "move 960 0", "up", "frames 10");
+        Near(new Vector3(8, 20, 8), Camera.main.transform.position);
+        Do("down 960 540", "move 960 1080", "up", "down 960 540", "move 960 1080", "up", "down 960 540", "move 960 1080", "up", "down 960 540", "move 960 1080", "up", "frames 10");
+        Near(new Vector3(8, 20, 2), Camera.main.transform.position);
 
         Do("pinch 200");
         Assert.Equal(6.8f, vcam.m_Lens.OrthographicSize, 3);
@@ -294,7 +302,7 @@ public class EditingTests : GameTest
 
         Do("key D 30", "key E 6");
         Near(new Vector3(10, 21, 5), Find("CameraPivot").transform.position);
-        Near(new Vector3(13, 21, 5), Camera.main.transform.position);
+        Near(new Vector3(13, 21, 2), Camera.main.transform.position);
     }
 
     [Fact]

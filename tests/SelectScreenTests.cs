@@ -60,6 +60,7 @@ public class SelectScreenTests : GameTest
     public void LevelListOpensFirstUndoneLevelOnly()
     {
         PlayerPrefs.SetInt("levelModeLevelDone0", 1);
+        SavePark("1"); // a park under the level's name does not hide the shipped level
         Start();
         Assert.True(Find(Ch + "1/Level1/done").activeSelf);
         Assert.False(Find(Ch + "1/Level2/lock").activeSelf || Find(Ch + "1/Level2/done").activeSelf);
@@ -76,6 +77,10 @@ public class SelectScreenTests : GameTest
         Assert.True(Find<Line>("Board/Items/ButtonX(Clone)/Line(Clone)").isLock);
         Assert.Single(Find<ItemOutput>("Board/Items/MotorL(Clone)").LineInput);
         Assert.Equal("10", Find<Text>("Board/Items/SettleCounter(Clone)/styleRocket/value").text);
+
+        Do("click UICanvas/EditorPanel/Run", "click UICanvas/EditorPanel/Run", "frames 2", "click UICanvas/PlayPanel/Stop", "frames 3");
+        Assert.Equal("10", Find<Text>("Board/Items/SettleCounter(Clone)/styleRocket/value").text);
+        Assert.Single(Find<ItemOutput>("Board/Items/MotorL(Clone)").LineInput);
     }
 
     [Fact]

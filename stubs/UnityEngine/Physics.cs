@@ -1,4 +1,4 @@
-// Plain stand-in for Unity's physics (colliders as world boxes, raycasts, a simple Rigidbody, triggers), which can't be had here.
+// Plain stand-in for Unity's physics (colliders as boxes: raycasts in their own space, triggers and push-apart on world bounds; a simple Rigidbody), which can't be had here.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,11 +75,13 @@ public static class Physics
         var hits = new List<RaycastHit>();
         foreach (var c in Engine.comps.OfType<Collider>().Where(c => c.Live && (layerMask & 1 << c.go.layer) != 0))
         {
-            Bounds b = c.bounds;
+            // The ray in the collider's own space, against its own box; the map is affine, so t stays the world distance.
+            Vector3 origin = c.transform.InverseTransformPoint(ray.origin), dir = c.transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
+            Bounds b = new Bounds(c.Box.center, c.Box.size);
             float t0 = float.NegativeInfinity, t1 = float.PositiveInfinity;
             for (int k = 0; k < 3; k++)
             {
-                float o = ray.origin[k], d = ray.direction[k], lo = (b.min[k] - o) / d, hi = (b.max[k] - o) / d;
+                float o = origin[k], d = dir[k], lo = (b.min[k] - o) / d, hi = (b.max[k] - o) / d;
                 if (Math.Abs(d) < 1e-9f) { if (o < b.min[k] || o > b.max[k]) t1 = float.NegativeInfinity; continue; }
                 t0 = Math.Max(t0, Math.Min(lo, hi)); t1 = Math.Min(t1, Math.Max(lo, hi));
             }

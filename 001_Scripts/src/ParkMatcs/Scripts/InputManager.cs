@@ -182,7 +182,7 @@ public class InputManager : MonoBehaviour
                     lastMouse = Input.mousePosition;
 
                     pivotOffset -= (virCamera.transform.right * delta.x + virCamera.transform.up * delta.y) * Time.deltaTime * dragCameraSpeed;
-                    pivotOffset = new Vector3(Mathf.Clamp(pivotOffset.x, cameraDragLimit[0], cameraDragLimit[1]), Mathf.Clamp(pivotOffset.y, cameraDragLimit[2], cameraDragLimit[3]), pivotOffset.z);
+                    pivotOffset = new Vector3(Mathf.Clamp(pivotOffset.x, cameraDragLimit[0], cameraDragLimit[1]), pivotOffset.y, Mathf.Clamp(pivotOffset.z, cameraDragLimit[2], cameraDragLimit[3]));
                     virCamera.transform.DOLocalMove(pivotOffset, 0.1f); // 移动相机的中心坐标
                 }
             }

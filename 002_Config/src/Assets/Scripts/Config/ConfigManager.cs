@@ -86,7 +86,7 @@ public class ConfigManager
     public IEnumerator LoadLevel(Transform parent, CallBack<ItemBase, Vector2> callBack)
     {
         string levelName = ParkGlobalManager.Instance.levelName;
-        string path = ParkGlobalManager.Instance.isCreateMode || File.Exists(ParkPath(levelName)) ? ParkPath(levelName)
+        string path = ParkGlobalManager.Instance.isCreateMode || levelName == "temporarySave" ? ParkPath(levelName)
             : Path.Combine(Application.streamingAssetsPath, "Levels", levelName + ".txt");
         if (!File.Exists(path)) yield break;
 
