@@ -108,6 +108,11 @@ public class EditingTests : GameTest
         Assert.True(motor == null);
         Assert.Single(button.LineOutput);
         Assert.Null(Engine.Find(Items + "ButtonX(Clone)/Line(Clone)"));
+
+        Place("Hole", "5,5");
+        Drag(Items + "Hole(Clone)", Floor);
+        Do("frames 1");
+        Assert.All(ParkGameManager.Instance.rigidbodyConstraintsCall, call => Assert.True((Object)call.Target != null));
     }
 
     [Fact]

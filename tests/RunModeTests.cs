@@ -124,6 +124,9 @@ public class RunModeTests : GameTest
         Assert.Equal("10", connect.outputValueText.text);
         Assert.Equal("0", connect.delayTimeText.text);
         Assert.Equal(0, Signal("DelayerDisconnect"));
+
+        Do("ble x 0", "frames 20", "ble x 1", "frames 130");
+        Assert.Equal(10, connect.GetSignalValue); // pressed again while delaying: passed on after the delay
     }
 
     [Fact]

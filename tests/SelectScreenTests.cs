@@ -153,8 +153,11 @@ public class SelectScreenTests : GameTest
         Assert.True(File.Exists(Park("Zoo(1)")));
         Assert.Equal(0, Find("Board/Items").transform.childCount);
 
-        Do("click UICanvas/EditorPanel/Back", "frames 3", "click Canvas/CreateMode/NewPark", "frames 3");
+        Do("click UICanvas/EditorPanel/Back", "frames 3", "click Canvas/CreateMode/NewPark");
+        Find<BoardManager>("GameManager").boardSize = new Vector2Int(10, 10); // an even board
+        Do("frames 2");
         Assert.Equal("MyPark", Find<Text>("UICanvas/EditorPanel/Title").text);
+        Assert.Equal("9,9", Find<BoardManager>("GameManager").tiles[9, 9].name);
         Assert.True(File.Exists(Park("MyPark")));
     }
 

@@ -31,9 +31,9 @@ public class BoardManager : MonoBehaviour
     {
         tiles = new GameTile[boardSize.x, boardSize.y];
         tileParent = tile.transform.parent;
-        for (int i = -boardSize.x / 2; i < boardSize.x / 2 + 1; i++)
+        for (int i = -boardSize.x / 2; i < boardSize.x - boardSize.x / 2; i++)
         {
-            for (int j = -boardSize.y / 2; j < boardSize.y / 2 + 1; j++)
+            for (int j = -boardSize.y / 2; j < boardSize.y - boardSize.y / 2; j++)
             {
                 var t = Instantiate(tile, tileParent);
                 t.name = (i + boardSize.x / 2) + "," + (j + boardSize.y / 2);

@@ -6,6 +6,7 @@ public class CoroutineManager : MonoBehaviour
 {
     private Queue coroutineQueue = new Queue();
     private IEnumerator currentWork;
+    private Stack<IEnumerator> outerWorks = new Stack<IEnumerator>(); //等待内层协程结束的外层协程
 
     public void EnqueueWork(IEnumerator work)
     {
@@ -32,13 +33,14 @@ public class CoroutineManager : MonoBehaviour
 
         if (!currentWork.MoveNext())
         {
-            currentWork = null;
+            currentWork = outerWorks.Count > 0 ? outerWorks.Pop() : null;
             return;
         }
 
 
         if (currentWork.Current is IEnumerator)
         {
+            outerWorks.Push(currentWork);
             currentWork = currentWork.Current as IEnumerator;
         }
         

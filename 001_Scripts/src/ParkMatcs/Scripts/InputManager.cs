@@ -237,7 +237,7 @@ public class InputManager : MonoBehaviour
         }
         else // 开始划线
         {
-            rayTarget = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
+            rayTarget = Camera.main.ScreenPointToRay(Input.mousePosition);
             if (Physics.Raycast(rayTarget, out hitTarget, 3000, 1792))
             {
                 hitPos = hitTarget.point;

@@ -110,6 +110,7 @@ public class Delayer : ItemInput
         SetSignalValue = diffValue;
         signalText.text = "0";
         isDelaying = false;
+        if (delayerHole.GetSignalValue != diffValue) InvokeDelay(); //延时中输入又变了，按新输入再延时
     }
 
     public IEnumerator SetDelayValue2()
@@ -138,8 +139,10 @@ public class Delayer : ItemInput
 
         yield return new WaitForSeconds(DelayTime);
 
+        bool changed = delayerHole.GetSignalValue != diffValue;
         SetSignalValue = diffValue = 0;
         isDelaying = false;
+        if (changed) InvokeDelay(); //延时中输入又变了，按新输入再延时
     }
 
     protected override void Start()

@@ -22,10 +22,7 @@ public class Hole : ItemBase
     {
         base.Start();
         boxCollider = transform.GetComponent<BoxCollider>();
-        ParkGameManager.Instance.AddRigidbodyConstraintsCall(() =>
-        {
-            boxCollider.size = Vector3.one * 0.1f;
-        });
+        ParkGameManager.Instance.AddRigidbodyConstraintsCall(m_colliderCall);
         if (ParkGameManager.Instance.levelModeControl) canLevelModeDrag = false;
     }
 
