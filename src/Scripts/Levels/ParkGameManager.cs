@@ -145,7 +145,7 @@ public class ParkGameManager : MonoBehaviour
         }
 
         CanvasScaler UIScaler = UICanvas.GetComponent<CanvasScaler>();
-        float phoneScale = (float)Screen.height / (float)Screen.width;
+        float phoneScale = (float)Screen.height / Screen.width;
 
         UIScaler.matchWidthOrHeight = phoneScale > 16f / 9 ? 1 : 0;
     }

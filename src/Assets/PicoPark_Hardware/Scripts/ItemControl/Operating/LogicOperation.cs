@@ -96,7 +96,7 @@ public class LogicOperation : ItemInput
 
                     if (input2.GetSignalValue != 0)
                     {
-                        SetSignalValue = (int)Mathf.Round((float)((float)input1.GetSignalValue / (float)input2.GetSignalValue));
+                        SetSignalValue = (int)Mathf.Round((float)input1.GetSignalValue / input2.GetSignalValue);
                     }
                     else
                     {
