@@ -44,9 +44,8 @@ public class Car : ItemOutput
         myForwards = new MyForward[4];
         for (int i = 0; i < myForwards.Length; i++)
         {
-            int num = i;
-            myForwards[num] = new MyForward();
-            myForwards[num].rotateValue = num * 90;
+            myForwards[i] = new MyForward();
+            myForwards[i].rotateValue = i * 90;
         }
 
         if (ParkGameManager.Instance.levelModeControl)

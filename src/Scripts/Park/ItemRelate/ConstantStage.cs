@@ -91,11 +91,10 @@ public class ConstantStage : ItemInput
 
                 for (int i = 0; i < counters.Length; i++)
                 {
-                    int index = i;
-                    counters[index].digit = tf.GetChild(index + 1).Find("digit").GetChild(0).GetComponent<Text>();
-                    counters[index].plus = tf.GetChild(index + 1).Find("plus").GetComponent<Button>();
-                    counters[index].minus = tf.GetChild(index + 1).Find("minus").GetComponent<Button>();
-                    counters[index].Init(Constant, index);
+                    counters[i].digit = tf.GetChild(i + 1).Find("digit").GetChild(0).GetComponent<Text>();
+                    counters[i].plus = tf.GetChild(i + 1).Find("plus").GetComponent<Button>();
+                    counters[i].minus = tf.GetChild(i + 1).Find("minus").GetComponent<Button>();
+                    counters[i].Init(Constant, i);
                 }
                 
                 ParkGameManager.Instance.closeMenuMaskBtn.onClick.RemoveAllListeners();

@@ -185,11 +185,10 @@ public class Delayer : ItemInput
             {
                 for (int i = 0; i < counters.Length; i++)
                 {
-                    int index = i;
-                    counters[index].digit = tf.GetChild(index).Find("digit").GetChild(0).GetComponent<Text>();
-                    counters[index].plus = tf.GetChild(index).Find("plus").GetComponent<Button>();
-                    counters[index].minus = tf.GetChild(index).Find("minus").GetComponent<Button>();
-                    counters[index].Init(DelayTime, index);
+                    counters[i].digit = tf.GetChild(i).Find("digit").GetChild(0).GetComponent<Text>();
+                    counters[i].plus = tf.GetChild(i).Find("plus").GetComponent<Button>();
+                    counters[i].minus = tf.GetChild(i).Find("minus").GetComponent<Button>();
+                    counters[i].Init(DelayTime, i);
                 }
                 ParkGameManager.Instance.closeMenuMaskBtn.onClick.RemoveAllListeners();
                 ParkGameManager.Instance.closeMenuMaskBtn.onClick.AddListener(() =>

@@ -181,11 +181,10 @@ public class SettleCounter : ItemOutput
 
             for (int i = 0; i < counters.Length; i++)
             {
-                int index = i;
-                counters[index].digit = m_NumbersPanel.GetChild(index + 1).Find("digit").GetChild(0).GetComponent<Text>();
-                counters[index].plus = m_NumbersPanel.GetChild(index + 1).Find("plus").GetComponent<Button>();
-                counters[index].minus = m_NumbersPanel.GetChild(index + 1).Find("minus").GetComponent<Button>();
-                counters[index].Init(m_value, index);
+                counters[i].digit = m_NumbersPanel.GetChild(i + 1).Find("digit").GetChild(0).GetComponent<Text>();
+                counters[i].plus = m_NumbersPanel.GetChild(i + 1).Find("plus").GetComponent<Button>();
+                counters[i].minus = m_NumbersPanel.GetChild(i + 1).Find("minus").GetComponent<Button>();
+                counters[i].Init(m_value, i);
             }
 
 
