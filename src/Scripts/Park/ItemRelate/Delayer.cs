@@ -73,15 +73,15 @@ public class Delayer : ItemInput
     {
         if (isDelaying) return;
         isDelaying = true;
-        m_delayType?.Invoke(delayerHole);
+        m_startDelay?.Invoke(delayerHole);
     }
 
     private int diffValue;
 
-    private Action<DelayerInputHole> m_delayType; 
+    private Action<DelayerInputHole> m_startDelay; 
     private bool isDelaying;
 
-    public IEnumerator SetDelayValue()
+    public IEnumerator SetConnectDelayValue()
     {
         yield return new WaitForEndOfFrame();  //等待1帧，确保节点全部加载
         diffValue = delayerHole.GetSignalValue;
@@ -113,7 +113,7 @@ public class Delayer : ItemInput
         if (delayerHole.GetSignalValue != diffValue) InvokeDelay(); //延时中输入又变了，按新输入再延时
     }
 
-    public IEnumerator SetDelayValue2()
+    public IEnumerator SetDisconnectDelayValue()
     {
         yield return new WaitForEndOfFrame();  //等待1帧，确保节点全部加载
         diffValue = delayerHole.GetSignalValue;
@@ -161,15 +161,15 @@ public class Delayer : ItemInput
         switch (delayType)
         {
             case DelayType.connect:
-                m_delayType = (DelayerInputHole delayerHole) =>
+                m_startDelay = (DelayerInputHole delayerHole) =>
                 {
-                    StartCoroutine(SetDelayValue());
+                    StartCoroutine(SetConnectDelayValue());
                 };
                 break;
             case DelayType.disconnect:
-                m_delayType = (DelayerInputHole delayerHole) =>
+                m_startDelay = (DelayerInputHole delayerHole) =>
                 {
-                    StartCoroutine(SetDelayValue2());
+                    StartCoroutine(SetDisconnectDelayValue());
                 };
                 break;
         }
